@@ -1,0 +1,9 @@
+namespace ChartingPlugin
+{
+  public enum RequestClass
+  {
+    Last,
+    SingleFromTo,
+    MultipleFromTo,
+  }
+}
