@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using PowerLanguage;
-using PowerLanguage.Bar;
-using PowerLanguage.Function;
 using System.Runtime.CompilerServices;
 
 namespace ChartingPlugin

@@ -5,6 +5,7 @@ namespace ChartingPlugin
   using System.Diagnostics;
 
   using PowerLanguage;
+  using SimplesNET;
 
 
   [Serializable]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ChartingPlugin.Profile;
 using System.Drawing;
 using System;
-using ChartingPlugin.Output;
 using System.Collections.Concurrent;
 using ChartingPlugin.Settings;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DataRequest;
 using PowerLanguage;
 using ChartingPlugin.Settings;
 

@@ -4,7 +4,7 @@ using ChartingPlugin.Settings;
 using PowerLanguage;
 
 using System.Linq;
-using ProfileS_Geometry;
+using static ChartingPlugin.Draw.ProfileS_Geometry;
 
 namespace ChartingPlugin.Draw
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using PowerLanguage;
-using ChartingPlugin.Layout;
 using ChartingPlugin.Profile;
 
 namespace ChartingPlugin.Draw

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using ChartingPlugin.Profile;
-using ChartingPlugin.Contexts;
 using PowerLanguage;
 using System.Drawing.Drawing2D;
 using ChartingPlugin.Settings;
@@ -79,7 +78,6 @@ namespace ChartingPlugin.Draw
             switch (sett.Style)
             {
                 case TextStyle.POC: levels = new ILevel[] { profile.POC }; break;
-                case TextStyle.Values:
                 default:            levels = profile.TPO.ToArray(); break;
             }
 
@@ -1126,21 +1124,21 @@ namespace ChartingPlugin.Draw
 
                 if( _ctx.Settings.IAmDrawing)
                 {
-                    m_X_from = m_X_from_Dev =_ctx.BarIndex2PointX(new DataRequest.Bound( DateTime.MinValue, _ctx.Settings.DrawingIndexStart));
-                    m_X_to = _ctx.BarIndex2PointX(new DataRequest.Bound(DateTime.MinValue, _ctx.Settings.DrawingIndexEnd));
+                    m_X_from = m_X_from_Dev =_ctx.BarIndex2PointX(new DataRequest.Bound( DateTime.MinValue, _ctx.Settings.DrawingIndexStart, 0u, 0u));
+                    m_X_to = _ctx.BarIndex2PointX(new DataRequest.Bound(DateTime.MinValue, _ctx.Settings.DrawingIndexEnd, 0u, 0u));
                 } else {
                 
                     Int32 x = 0, nextX=0;
                     _ctx.Bound2PointX_Ext(
                         _prof.Request.From, _prof.Request.To, 
-                        visibility: 1, 
-                        multiples: _prof.Request.Class == RequestClass.MultipleFromTo, 
-                        next: false, out x, out nextX);                
+                        _shift_sign: 1, 
+                        isProfileByBarAlignment: _prof.Request.Class == RequestClass.MultipleFromTo, 
+                        isFromIncrement: false, out x, out nextX);                
                     
-                    m_X_from = _prof.Request.Class == RequestClass.Single ? ctx.FullRCX() : x;
+                    m_X_from = _prof.Request.Class == RequestClass.Last ? ctx.FullRCX() : x;
                     m_X_from_Dev = x;
 
-                    m_X_to = (_prof.Request.Class == RequestClass.Single) ?
+                    m_X_to = (_prof.Request.Class == RequestClass.Last) ?
                         ctx.FullRect.Width - ctx.FullRCX()
                         : nextX;
                 }

@@ -1,12 +1,9 @@
 using System;
-using PowerLanguage.Function;
 using PowerLanguage;
-using PowerLanguage.Indicator;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using System.Runtime;
-using DataRequest = ChartingPlugin.Settings.DataRequest;
 using DataLoader = PLDataLoader.DataLoader_;
 using System.Globalization;
 

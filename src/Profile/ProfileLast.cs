@@ -1,17 +1,8 @@
 using System;
 using System.Windows.Forms;
-using PowerLanguage.Function;
 using PowerLanguage;
-using PowerLanguage.Indicator;
-using SourceGrid;
-using SourceGrid.Cells.Views;
-using DevAge.Drawing;
-using DevAge.Drawing.Operations;
-using GridContextMenu = SourceGrid.Cells.Controllers.GridContextMenu;
-using VTextAlignment = SourceGrid.Cells.Views.VTextAlignment;
 using System.Collections.Generic;
 using System.Drawing.Text;
-using DataRequest = ChartingPlugin.Settings.DataRequest;
 
 namespace ChartingPlugin.Profile
 {

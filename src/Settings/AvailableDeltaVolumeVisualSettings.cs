@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using PowerLanguage;
-using ChartingPlugin.Extensions;
 
 namespace ChartingPlugin.Settings
 {

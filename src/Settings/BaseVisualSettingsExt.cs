@@ -3,8 +3,6 @@ using System;
 using System.Drawing;
 using System.Runtime.Serialization;
 using System.Windows;
-using PowerLanguage.Function;
-using ChartingPlugin.Extensions;
 
 namespace ChartingPlugin.Settings
 {

@@ -3,10 +3,8 @@ using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using ChartingPlugin.Extensions;
 
 using PowerLanguage;
-using PowerLanguage.Function;
 
 namespace ChartingPlugin.Settings
 {

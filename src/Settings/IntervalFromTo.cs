@@ -6,7 +6,6 @@ using System.Threading;
 using PowerLanguage;
 using System.Diagnostics;
 using System.Runtime.Serialization;
-using PowerLanguage.Data;
 
 namespace ChartingPlugin.Settings
 {

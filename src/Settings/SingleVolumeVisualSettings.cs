@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using ChartingPlugin.Extensions;
 
 namespace ChartingPlugin.Settings
 {

@@ -5,8 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms.Design;
 
 using PowerLanguage;
-using PowerLanguage.Chart;
-using PowerLanguage.Function;
 
 
 namespace ChartingPlugin.Settings

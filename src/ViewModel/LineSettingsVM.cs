@@ -7,6 +7,7 @@ using PowerLanguage;
 namespace ChartingPlugin.ViewModel
 {
     using  ChartingPlugin.Settings;
+    using window = ChartingPlugin.Settings.window;
     public class LineSettingsVM : ElementSettingsVM
     {
         private  Style _styleElement;

@@ -5,6 +5,7 @@ using VolumeProfile.ViewModel;
 using VolumeProfile.ViewElements;
 using System.Windows.Controls;
 using ChartingPlugin.Settings;
+using PowerLanguage;
 
 namespace ChartingPlugin.ViewModel
 {

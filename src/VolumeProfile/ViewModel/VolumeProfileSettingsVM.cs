@@ -494,7 +494,7 @@ namespace VolumeProfile.ViewModel
 
             IsExpandVPStyle = m_data.IsExpandVPStyle;
             IsExpandVPApperance = m_data.IsExpandVPApperance;
-            SelectedBuildFrom = _buildFrom.Any(v => (int)v == m_data.BuildResolution) ? _buildFrom.IndexOf((EResolution)m_data.BuildResolution) : 0;
+            SelectedBuildFrom = _buildFrom.Any(v => (int)v == m_data.BuildResolution) ? Array.IndexOf(_buildFrom, (EResolution)m_data.BuildResolution) : 0;
             IsShowVP = m_data.Visible || m_data.IAmDrawing;
             SelectedProfileType = ProfileTypes.IndexOf(m_data.ProfType);
             SelectedBreakDownVolume = BreakDownVolumes.IndexOf(m_data.BreakDownV);
