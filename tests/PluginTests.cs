@@ -94,6 +94,26 @@ namespace ChartingPlugin.Tests
 			Assert.Equal(0, Differs(none, t.Paint()));
 		}
 
+		// rows outside the value area: 100.00 buy 20 (up ticks), 99.75 sell 5 (down ticks)
+		[Theory]
+		[InlineData(ProfileType.Delta, EAlignment.Left)]
+		[InlineData(ProfileType.Dominant, EAlignment.Left)]
+		[InlineData(ProfileType.Dominant, EAlignment.Right)]
+		public void DeltaAndDominantFillBuyAndSellRowsFromTheirEdge(ProfileType type, EAlignment align)
+		{
+			var t = new TestHost(s_trades);
+			var s = Settings();
+			s.ProfType = type;
+			s.Aligment = align;
+			t.Start(s);
+			var bmp = t.Paint();
+			Func<double, int, Color> at = (price, x) => bmp.GetPixel(x, (int)t.Chart.Environment.ChartPoint2Point(new ChartPoint(price)).Y);
+			int near = EAlignment.Left == align ? 10 : 720, far = EAlignment.Left == align ? 720 : 10;
+			Assert.True(at(100.00, near).G > 2 * at(100.00, near).R);
+			Assert.True(at(99.75, near).R > 2 * at(99.75, near).G);
+			Assert.Equal(Color.Black.ToArgb(), at(99.75, far).ToArgb());
+		}
+
 		[Fact]
 		public void SavedWorkspaceGivesTheSameSettings()
 		{

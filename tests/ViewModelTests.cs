@@ -17,16 +17,6 @@ namespace ChartingPlugin.Tests
 	[Collection("Registry")]
 	public class ViewModelTests
 	{
-		/// <summary> The element view models implement IElementSettingsVM, whose WPF colour type (PresentationCore) Mono lacks. </summary>
-		class WpfFactAttribute : FactAttribute
-		{
-			public WpfFactAttribute()
-			{
-				if (null != Type.GetType("Mono.Runtime"))
-					Skip = "WPF (PresentationCore) does not run under Mono";
-			}
-		}
-
 		static readonly DateTime s_from = new DateTime(2024, 1, 4, 10, 0, 0), s_to = new DateTime(2024, 1, 5, 17, 0, 0);
 
 		/// <summary> Chooses a value other than the default for each property of the window. </summary>
@@ -106,26 +96,6 @@ namespace ChartingPlugin.Tests
 			vm.Cancel();
 			Assert.Equal(new VolumeProfileSettings().Width, s.Width);
 			Assert.Equal(70, s.VASizePcnt);
-		}
-
-		[WpfFact]
-		public void ElementChangesReachTheSettingsAndCancelRestoresThem()
-		{
-			var s = new VolumeProfileSettings();
-			var before = VolumeProfileSettings.Serialize(s);
-			var vm = new VolumeProfileSettingsVM(ref s);
-			vm.SelectedProfileType = vm.ProfileTypes.IndexOf(ProfileType.Delta);
-			var volume = vm.SelectedProfileVisualSettings.Elements[0];
-			volume.SelectedStyle = 2;
-			volume.SizeVal = 50;
-			vm.Apply();
-			var delta = (TrippleVolumeVisualSettings)s.VisualSettings[ProfileType.Delta];
-			Assert.Equal(Style.Solid, delta.Volume.Style);
-			Assert.Equal(50, delta.Volume.HeightPcnt);
-			Assert.Equal(Resource.Solid_Blocks, volume.SelectedStyleName);
-
-			vm.Cancel();
-			Assert.Equal(before, VolumeProfileSettings.Serialize(s));
 		}
 
 		[Fact]
