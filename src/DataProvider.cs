@@ -60,7 +60,7 @@ namespace ChartingPlugin
 			m_quotes.RequestData();
 		}
 
-		static int lower_bound(int count, Func<int, bool> before)
+		internal static int lower_bound(int count, Func<int, bool> before)
 		{
 			int lo = 0, hi = count;
 			while (lo < hi)

@@ -203,19 +203,7 @@ namespace ChartingPlugin.Profile
       var ctx = new DrawContextEx (context, m_geom, mouse, selected, m_settings);
       var drawer = m_settings.Drawer;
       var env = context.Environment;
-      Func<float, uint> bar_at = x =>
-      {
-        uint lo = 0, hi = env.Bars.Count;
-        while (lo < hi)
-        {
-          uint mid = (lo + hi) / 2;
-          if (env.BarIndex2PointX (mid) < x)
-            lo = mid + 1;
-          else
-            hi = mid;
-        }
-        return lo;
-      };
+      Func<float, uint> bar_at = x => (uint)DataProvider.lower_bound ((int)env.Bars.Count, i => env.BarIndex2PointX ((uint)i) < x);
       uint begin = bar_at (context.FullRect.Left), end = bar_at (context.FullRect.Right);
       var shown = m_items.Where (_p => _p.Need2Draw (0 < begin ? begin - 1 : 0, end)).ToList ();
       foreach (var p in shown)
