@@ -24,7 +24,7 @@ static class Program
                            or --from ""yyyy-MM-dd HH:mm"" --to ""yyyy-MM-dd HH:mm""
   --va 70                  value area %
   --draw FROM:TO           a drawn profile between two bar indexes
-  --replay 20              the file's last N trades come in real time
+  --replay 20              the file's last N trades come in real time (at most all but the first)
   --workspace FILE         written on exit, loaded at start; its settings win over the options
                            (default: workspace.txt beside TRADES)
   --png FILE               paint once into FILE and exit";
@@ -43,7 +43,7 @@ static class Program
 		Func<string, string, string> opt = (k, d) => o.ContainsKey(k) ? o[k] : d;
 
 		var trades = Trade.ReadFile(args[0]);
-		int replay = Math.Min(int.Parse(opt("replay", "20")), trades.Count);
+		int replay = Math.Min(int.Parse(opt("replay", "20")), trades.Count - 1);
 		var session = opt("session", "0-0").Split('-').Select(TimeSpan.Parse).ToArray();
 		var sessions = o.ContainsKey("session") ? SessionList.Daily(session[0], session[1], Enumerable.Range(1, 5).Select(_d => (DayOfWeek)_d).ToArray()) : null;
 		var source = new TradeSource(Path.GetFileNameWithoutExtension(args[0]), trades.Take(trades.Count - replay),
@@ -67,7 +67,9 @@ static class Program
 			var ab = o["draw"].Split(':').Select(int.Parse).ToArray();
 			var ctrl = new VPDrawController();
 			plugin.AddDrawingVP(sym, 1, ctrl);
-			EventHandler edit = (s, e) => plugin.EditDrawingVP(sym.ID, 1, source.Chart.Bars[ab[0]].Time, source.Chart.Bars[ab[1]].Time, ab[0], ab[1]);
+			// a bar's Time is its end: the drawing begins at the end of the bar before FROM (bar 0: its first trade)
+			EventHandler edit = (s, e) => plugin.EditDrawingVP(sym.ID, 1, 0 < ab[0] ? source.Chart.Bars[ab[0] - 1].Time : source.Trades[0].Time,
+				source.Chart.Bars[ab[1]].Time, ab[0], ab[1]);
 			ctrl.BoundsRequested += edit;
 			edit(null, null);
 		}
