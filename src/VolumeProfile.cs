@@ -567,6 +567,8 @@ namespace ChartingPlugin
 				disposed = true;
 				_unregister();
 				m_rdrw.Dispose();
+				if (null != m_no_draw_timer)
+					m_no_draw_timer.Dispose();
 				m_provider.ENewRTBar -= _NewRTBar;
 				m_provider.EUpdateRTBar -= _NewTick;
 
@@ -636,6 +638,8 @@ namespace ChartingPlugin
                     if (null == m_no_draw_ctx)
                     {
                         m_no_draw_ctx = new Draw.VolumeProfileDrawerBase.ProfileDrawContext();
+                        if (null != m_no_draw_timer)
+                            m_no_draw_timer.Dispose();
                         m_no_draw_timer = new System.Windows.Forms.Timer{Interval = 1000};
                         m_no_draw_timer.Tick += (sender, args) =>
                         {
@@ -733,8 +737,8 @@ namespace ChartingPlugin
 				var g = context.graphics;
 				var rc = context.FullRect;
 
-                var font = ChartingPlugin.Draw.VolumeProfileDrawerBase.calc_rect_font(g, rc, _message, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format);
-                g.DrawString(_message, font, _draw_ctx != null ? _draw_ctx.NoDataBrush : NoDataBrush, rc, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format);
+                using (var font = ChartingPlugin.Draw.VolumeProfileDrawerBase.calc_rect_font(g, rc, _message, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format))
+                    g.DrawString(_message, font, _draw_ctx != null ? _draw_ctx.NoDataBrush : NoDataBrush, rc, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format);
 			}
 
 			static void draw_string_section(DrawContext context, string _message, Draw.VolumeProfileDrawerBase.ProfileDrawContext _draw_ctx, float _left, float _right)
@@ -744,8 +748,8 @@ namespace ChartingPlugin
 				rc.X = _left;
 				rc.Width = _right - _left;
 
-                var font = ChartingPlugin.Draw.VolumeProfileDrawerBase.calc_rect_font(g, rc, _message, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format);
-                g.DrawString(_message, font, _draw_ctx != null ? _draw_ctx.NoDataBrush : NoDataBrush, rc, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format);
+                using (var font = ChartingPlugin.Draw.VolumeProfileDrawerBase.calc_rect_font(g, rc, _message, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format))
+                    g.DrawString(_message, font, _draw_ctx != null ? _draw_ctx.NoDataBrush : NoDataBrush, rc, ChartingPlugin.Draw.VolumeProfileDrawerBase.s_str_format);
 			}
 
 			/// <summary> Name </summary>

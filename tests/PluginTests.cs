@@ -115,6 +115,19 @@ namespace ChartingPlugin.Tests
 		}
 
 		[Fact]
+		public void BothOutlinesKeepTheRowsFilled()
+		{
+			var t = new TestHost(s_trades);
+			var s = Settings();
+			var visual = (BaseVisualSettingsExt)s.VisualSettings.Current;
+			visual.OutLine.Style = visual.OutLine2.Style = OutlineStyle.AllBlocks;
+			t.Start(s);
+			var bmp = t.Paint();
+			foreach (var price in new[] { 100.00, 100.50 }) // a volume row, a value-area row
+				Assert.NotEqual(Color.Black.ToArgb(), bmp.GetPixel(20, (int)t.Chart.Environment.ChartPoint2Point(new ChartPoint(price)).Y).ToArgb());
+		}
+
+		[Fact]
 		public void SavedWorkspaceGivesTheSameSettings()
 		{
 			var t = new TestHost(s_trades);
@@ -160,6 +173,13 @@ namespace ChartingPlugin.Tests
 			var saved = w.Start(Settings()).Save();
 			var items = new SerializeSettingsHelperNew(saved).Items;
 			Assert.Equal(IntervalUnit.Bars, VolumeProfileSettings.Deserialize(items[1]).IntervalSettings.Interval.Units);
+
+			using (var g = Graphics.FromImage(new Bitmap(1, 1)))
+			{
+				var format = Draw.VolumeProfileDrawerBase.s_str_format;
+				var size = g.MeasureString("Loading data", Draw.VolumeProfileDrawerBase.calc_rect_font(g, new RectangleF(0, 0, 200, 100), "Loading data", format), int.MaxValue, format);
+				Assert.True(size.Width <= 200 && size.Height <= 100, "the notice's font fits its rectangle");
+			}
 		}
 
 		[Fact]

@@ -13,20 +13,21 @@ namespace ChartingPlugin.Tests
 		/// <summary> Hourly bars 9-17 on Thu 4, Fri 5, Mon 8, Tue 9 Jan 2024: four sessions of 8 bars, two weeks. </summary>
 		class HourBars : IDrawSymbolBars
 		{
-			readonly List<Bar> m_bars = new[] { 4, 5, 8, 9 }.SelectMany(d => Enumerable.Range(10, 8).Select(h =>
+			public readonly List<Bar> Bars = new[] { 4, 5, 8, 9 }.SelectMany(d => Enumerable.Range(10, 8).Select(h =>
 				new Bar { Time = new DateTime(2024, 1, d, h, 0, 0), High = 2, Low = 1, EndOfSession = 17 == h })).ToList();
-			public uint Count { get { return (uint)m_bars.Count; } }
+			public uint Count { get { return (uint)Bars.Count; } }
 			public uint PureCount { get { return Count; } }
-			public Bar this[uint index] { get { return m_bars[(int)index]; } }
+			public Bar this[uint index] { get { return Bars[(int)index]; } }
 		}
+
+		static readonly Symbol s_symbol = new Symbol { Sessions = SessionList.Daily(TimeSpan.FromHours(9), TimeSpan.FromHours(17),
+			DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday, DayOfWeek.Thursday, DayOfWeek.Friday) };
 
 		static string Requests(IntervalSettings settings)
 		{
-			var symbol = new Symbol { Sessions = SessionList.Daily(TimeSpan.FromHours(9), TimeSpan.FromHours(17),
-				DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday, DayOfWeek.Thursday, DayOfWeek.Friday) };
 			string got = null;
 			settings.EResetIntervals += r => got = string.Join(",", r.Select(q => q.Class + " " + q.FromBarNumber + "-" + q.ToBarNumber));
-			settings.AcceptBars(new DrawSymbolBarsProvider(new HourBars()), symbol);
+			settings.AcceptBars(new DrawSymbolBarsProvider(new HourBars()), s_symbol);
 			return got;
 		}
 
@@ -43,6 +44,26 @@ namespace ChartingPlugin.Tests
 			settings.Interval.Units = unit;
 			((IntervalEvery)settings.Interval).Count = count;
 			Assert.Equal(expected, Requests(settings));
+		}
+
+		[Fact]
+		public void SessionsOfBarsThatArriveOnAnEmptyChartAreAdded()
+		{
+			var settings = new IntervalSettings { Kind = IntervalSettings.EKind.Every };
+			settings.Interval.Units = IntervalUnit.Sessions;
+			((IntervalEvery)settings.Interval).Count = 1;
+			var added = new List<string>();
+			settings.EAddIntervals += r => added.Add(r.FromBarNumber + "-" + r.ToBarNumber);
+			var chart = new HourBars();
+			var bars = chart.Bars.ToList();
+			chart.Bars.Clear();
+			settings.AcceptBars(new DrawSymbolBarsProvider(chart), s_symbol);
+			foreach (var bar in bars)
+			{
+				chart.Bars.Add(bar);
+				settings.OnNewBar(new BarPriceLevels { Bar = bar, Index = chart.Bars.Count - 1, Time = bar.Time });
+			}
+			Assert.Equal("0-0,8-8,16-16,24-24", string.Join(",", added));
 		}
 
 		[Fact]

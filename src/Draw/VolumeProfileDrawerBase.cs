@@ -90,7 +90,10 @@ namespace ChartingPlugin.Draw
                     m_main_sett.StringAlgnFormat);
 
                 if (f.Size < 6)
+                {
+                    f.Dispose();
                     return;
+                }
             }
             else
             {
@@ -98,6 +101,9 @@ namespace ChartingPlugin.Draw
             }
 
             draw_levels_text(ctx, levels, sett, _vol_sett, f, profile.IsLast && ctx.Settings.Aligment == EAlignment.Left);
+
+            if (!sett.IsDefaultHeight)
+                f.Dispose();
         }
 
         double calc_rc_Height(DrawContextEx ctx, IProfile profile, RectSettings _vol_sett)
@@ -237,13 +243,16 @@ namespace ChartingPlugin.Draw
 
             int font_sz = 1;
 
-            Font f = s_text_initial_font;
+            Font f = (Font)s_text_initial_font.Clone(), fit = f;
 
             while (true)
             {
                 SizeF neededSize = _gr.MeasureString(text, f, Int32.MaxValue, _str_f);
 
                 if (sz.Height < neededSize.Height || sz.Width < neededSize.Width) break;
+
+                if (fit != f) fit.Dispose();
+                fit = f;
 
                 float mplr = Math.Min(sz.Height / neededSize.Height, sz.Width / neededSize.Width);
 
@@ -257,7 +266,8 @@ namespace ChartingPlugin.Draw
                 f = new Font(f.FontFamily, font_sz);
             }
 
-            return f;
+            if (fit != f) f.Dispose();
+            return fit;
         }
 
         protected void draw_no_data(DrawContext context, IProfile profile)
@@ -275,9 +285,9 @@ namespace ChartingPlugin.Draw
             if (null == ctx)
                 profile.DrawContext = ctx = new ProfileDrawContext();
 
-            Font fnt = calc_rect_font(gr, rc, "Volume Profile:\nNo data", s_str_format);
-
-            gr.DrawString("Volume Profile:\nNo data", fnt, ctx.NoDataBrush, rc, s_str_format);
+            using (Font fnt = calc_rect_font(gr, rc, "Volume Profile:\nNo data", s_str_format))
+            using (Brush brush = ctx.NoDataBrush)
+                gr.DrawString("Volume Profile:\nNo data", fnt, brush, rc, s_str_format);
         }
 
         internal static readonly StringFormat s_str_format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
@@ -546,6 +556,9 @@ namespace ChartingPlugin.Draw
             draw_selection_square(ctx, sb, new Pair<Point>(p2, p3));
             draw_selection_square(ctx, sb, new Pair<Point>(p3, p4));
             draw_selection_square(ctx, sb, new Pair<Point>(p4, p1));
+
+            pn.Dispose();
+            sb.Dispose();
         }
 
         static void draw_selection_square(DrawContext ctx, Brush brush, Pair<Point> _line)
@@ -620,7 +633,7 @@ namespace ChartingPlugin.Draw
         internal enum DrawKind
         {
             Default = 1, OutLine = 2, OutLine2 = 4,
-            OutLinePlus = 1 + OutLine, OutLine2Plus = 1 + OutLine2, OutLineAllPlus = OutLinePlus + OutLine2Plus
+            OutLinePlus = 1 + OutLine, OutLine2Plus = 1 + OutLine2, OutLineAllPlus = OutLinePlus | OutLine2Plus
         }
 
         protected void draw_TPO(DrawContextEx ctx, IProfile profile, RectSettings _vol_sett, BaseVisualSettingsExt _sett)
@@ -1074,6 +1087,8 @@ namespace ChartingPlugin.Draw
             {
                 draw_price_string(brush, profile.POC.Price, ctx, false);
             }
+
+            brush.Dispose();
         }
 
         void draw_price_string(Brush _brush, Price _price, DrawContext ctx, bool _near_edge)

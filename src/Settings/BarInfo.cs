@@ -58,6 +58,7 @@ namespace ChartingPlugin.Settings
         {
             High = _cur.High;
             Low = _cur.Low;
+            _check_for_gap ( _prev, _cur, _ctx );
         }
 
 

@@ -61,6 +61,8 @@ namespace ChartingPlugin.Settings
 
         protected void reset_pen()
         {
+            if (null != m_pen)
+                m_pen.Dispose();
             m_pen = null;
         }
 
@@ -73,7 +75,10 @@ namespace ChartingPlugin.Settings
         {
             var pen = m_pen;
             if (null == pen || pen.Color.A != settings.Alpha)
+            {
+                reset_pen();
                 m_pen = pen = CreatePen(Color.FromArgb(settings.Alpha, m_color));
+            }
             return pen;
         }
 
@@ -85,7 +90,7 @@ namespace ChartingPlugin.Settings
         /// <summary> Shading by volume: from half the alpha for no volume to the full alpha at the maximum. </summary>
         public Brush GradientBrush(decimal value, decimal max, VolumeProfileSettings settings)
         {
-            double part = Math.Min(1.0, Math.Abs((double)(value / max)));
+            double part = 0 == max ? 0 : Math.Min(1.0, Math.Abs((double)(value / max)));
             return new SolidBrush(Color.FromArgb((int)(settings.Alpha * (1 + part) / 2), m_color));
         }
 

@@ -311,7 +311,7 @@ namespace ChartingPlugin.Settings
                         barInfo = DataRequest.Bound.Empty;
                     }
                 }
-                this.m_last_bar_idx = this.m_bars.Count - 1;
+                this.m_last_bar_idx = 0 < this.m_bars.Count ? this.m_bars.Count - 1 : 0;
             }
 
             public override void OnNewBar(BarPriceLevels barPriceLevels)

@@ -9,7 +9,7 @@ namespace ChartingPlugin.Settings
 	[Serializable]
 	public class VisualSettings : ISerializable
 	{
-		readonly VolumeProfileSettings m_owner;
+		VolumeProfileSettings m_owner;
 		readonly Dictionary<ProfileType, BaseVisualSettings> m_items = new Dictionary<ProfileType, BaseVisualSettings>();
 
 		public event EventHandler EChanged;
@@ -70,6 +70,12 @@ namespace ChartingPlugin.Settings
 		public BaseVisualSettings Current
 		{
 			get { return m_items[m_owner.ProfType]; }
+		}
+
+		/// <summary> Set by the owner restored with these settings. </summary>
+		internal VolumeProfileSettings Owner
+		{
+			set { m_owner = value; }
 		}
 
 		public void Assign(VisualSettings other)

@@ -177,7 +177,10 @@ namespace ChartingPlugin.Settings
 
         private void fire_visual_changed()
         {
-            fire_visual_changed_impl();
+            if (!m_events_suspended)
+                fire_visual_changed_impl();
+            else
+                m_fire_visual_changed = true;
         }
 
         private void fire_visual_changed_impl()
@@ -588,6 +591,7 @@ namespace ChartingPlugin.Settings
             try
             {
                 this.m_visual_settings = (VisualSettings)info.GetValue("VisualSettings", typeof(VisualSettings));
+                this.m_visual_settings.Owner = this;
                 this.m_interval = (IntervalSettings)info.GetValue("IntervalSettings", typeof(IntervalSettings));
 
                 this.Transparency = info.GetInt32(("Transparency"));
