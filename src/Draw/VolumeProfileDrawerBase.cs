@@ -194,8 +194,8 @@ namespace ChartingPlugin.Draw
 
             var fstPrice = env.ChartPoint2Point(new ChartPoint(min_price.Dbl));
             var zeroPrice = env.ChartPoint2Point(new ChartPoint((min_price + 1).Dbl));
-            var delt = Math.Max(1, (float)Math.Round(fstPrice.Y - zeroPrice.Y, AwayFromZero));
-            var height = (float)Math.Round(delt * sett.HeightPcntD, AwayFromZero);
+            var delt = Math.Max(1, (float)Math.Round(fstPrice.Y - zeroPrice.Y, MidpointRounding.ToEven));
+            var height = (float)Math.Round(delt * sett.HeightPcntD, MidpointRounding.ToEven);
             var cntTransfer = height / 2;
 
             fstPrice.X = m_X_from;
@@ -339,7 +339,7 @@ namespace ChartingPlugin.Draw
                 Size sz = Size.Round(gr.MeasureString(txt + "0", s_draw_info_font));
 
                 int posY = (int)Math.Round(ctx.Ctx.Environment.ChartPoint2Point(
-                    new ChartPoint(extended.Price.Dbl)).Y - sz.Height, AwayFromZero);
+                    new ChartPoint(extended.Price.Dbl)).Y - sz.Height, MidpointRounding.ToEven);
 
                 Rectangle rc = RoundRect(
                     new RectangleF(ctx.Ctx.FullRect.Right - sz.Width, posY, sz.Width, sz.Height));
@@ -738,11 +738,11 @@ namespace ChartingPlugin.Draw
 
                 var dlt = y0 - prev;
 
-                dlt = Math.Max(1, (float)Math.Round(dlt, AwayFromZero));
+                dlt = Math.Max(1, (float)Math.Round(dlt, MidpointRounding.ToEven));
 
                 var hgh = dlt * sett.HeightPcntD;
 
-                hgh = (float)Math.Round(hgh, AwayFromZero);
+                hgh = (float)Math.Round(hgh, MidpointRounding.ToEven);
 
                 var cntTransfer = hgh / 2;
                 float yy = y0 - cntTransfer;
@@ -876,11 +876,11 @@ namespace ChartingPlugin.Draw
 
                 var dlt = y0 - prev;
 
-                dlt = Math.Max(1, (float)Math.Round(dlt, AwayFromZero));
+                dlt = Math.Max(1, (float)Math.Round(dlt, MidpointRounding.ToEven));
 
                 var hgh = dlt * sett.HeightPcntD;
 
-                hgh = (float)Math.Round(hgh, AwayFromZero);
+                hgh = (float)Math.Round(hgh, MidpointRounding.ToEven);
 
                 var cntTransfer = hgh / 2;
                 var yy = y0 - cntTransfer;
@@ -959,8 +959,6 @@ namespace ChartingPlugin.Draw
                     draw_outline(ctx, _sett.OutLine2, rc);
             }
         }
-
-        const int AwayFromZero = 0;
 
         private void draw_outline(DrawContext ctx, OutLineSettings _outlineSett, Rectangle _rc)
         {
@@ -1097,7 +1095,7 @@ namespace ChartingPlugin.Draw
             var size = Size.Round(ctx.graphics.MeasureString(msg, s_draw_info_font));
 
             int posY = (int)Math.Round(ctx.Environment.ChartPoint2Point(
-                new ChartPoint(_price.Dbl)).Y - size.Height, AwayFromZero);
+                new ChartPoint(_price.Dbl)).Y - size.Height, MidpointRounding.ToEven);
 
             draw_string(_brush, msg, new Point((int)m_X_from, posY), ctx, _near_edge);
         }
