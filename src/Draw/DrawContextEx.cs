@@ -70,11 +70,8 @@ namespace ChartingPlugin.Draw
         private int getBarSpace(uint _idx)
         {
             IDrawDataEnviroment env = Ctx.Environment;
-            uint idx = _idx;
-            int current = env.BarIndex2PointX(idx);
-            int prev = (idx > 0) ? current - env.BarIndex2PointX(idx - 1) : current;
-            int minBarSpace = prev;
-            return minBarSpace;
+            int current = env.BarIndex2PointX(_idx);
+            return (_idx > 0) ? current - env.BarIndex2PointX(_idx - 1) : current;
         }
 
         public int BarSpaceFor(int _idx)

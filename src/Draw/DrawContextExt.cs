@@ -49,9 +49,7 @@ namespace ChartingPlugin.Draw
 				switch (ctx.Settings.ProfileByBarAlignment)
 				{
 					case ProfileByBarAlign.Center:
-						int min_bar_space = ctx.MinBarSpaceFor(index);
-						int x = (int)Math.Round(min_bar_space / 2.0 * _shift_sign, 0);
-						addx = x;
+						addx = (int)Math.Round(ctx.MinBarSpaceFor(index) / 2.0 * _shift_sign, 0);
 						break;
 
 					case ProfileByBarAlign.Left:
@@ -59,8 +57,7 @@ namespace ChartingPlugin.Draw
 						break;
 
 					case ProfileByBarAlign.Right:
-						int x1 = ctx.BarSpaceFor(index + 1);
-						addx = x1;
+						addx = ctx.BarSpaceFor(index + 1);
 						break;
 
 					case ProfileByBarAlign.LeftBound:

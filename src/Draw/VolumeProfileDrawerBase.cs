@@ -749,7 +749,7 @@ namespace ChartingPlugin.Draw
 
                 RectangleF r = new RectangleF(m_X_from,
                                             yy,
-                                            m_Width_from_to * (float)((float)(lv.Value / basic)),
+                                            m_Width_from_to * (float)(lv.Value / basic),
                                             hgh);
 
                 Rectangle rc = RoundRect(apply_alligment(r));
@@ -893,7 +893,7 @@ namespace ChartingPlugin.Draw
                     : apply_alligment(
                                      new RectangleF(m_X_from,
                                             yy,
-                                            m_Width_from_to * (float)((float)(lv.Value / basic)),
+                                            m_Width_from_to * (float)(lv.Value / basic),
                                             hgh)));
 
                 if (sett.HeightIs100Pcnt)

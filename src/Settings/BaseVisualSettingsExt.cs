@@ -38,7 +38,6 @@ namespace ChartingPlugin.Settings
 		protected BaseVisualSettingsExt(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
-			int n = info.MemberCount;
 			if (this.LoadVersion >= 1)
 			{
 				this.OutLine2 = (OutLineSettings)info.GetValue("OutLine2", typeof(OutLineSettings));

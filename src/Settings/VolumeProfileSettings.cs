@@ -447,7 +447,7 @@ namespace ChartingPlugin.Settings
             var error = "";
             if (!RegHelpers.SaveRegistryString(s_key_name,
                 _settings.IAmDrawing?"DrawingDefaults":"Defaults",  Serialize(_settings), out error))
-                Trace.TraceError("Error {0}\n during loading defult volume settings", (object)error);
+                Trace.TraceError("Error {0}\n during loading defult volume settings", error);
         }
         /// <summary>
         /// Load prevoius settings. Out the similar object.
@@ -470,7 +470,7 @@ namespace ChartingPlugin.Settings
                 }
                 catch (Exception ex)
                 {
-                    Trace.TraceError("Error {0}\n during loading defult volume settings", (object)ex);
+                    Trace.TraceError("Error {0}\n during loading defult volume settings", ex);
                 }
 
                 Trace.TraceInformation("VolumeProfile: Create empty settings.");
@@ -495,7 +495,7 @@ namespace ChartingPlugin.Settings
                 }
                 catch (Exception ex)
                 {
-                    Trace.TraceError("Error {0}\n during loading defult volume settings", (object)ex);
+                    Trace.TraceError("Error {0}\n during loading defult volume settings", ex);
                 }
 
                 Trace.TraceInformation("VolumeProfile Drawing: Create empty settings.");
