@@ -75,24 +75,24 @@ namespace ChartingPlugin
             public Bound(BarInfo bar) : this(bar.Time, (int)bar.Index, bar.TickID, bar.TotalRes) { }
             public Bound(DateTime time, int barNumber, uint tickId, uint totalRes) : this(time, barNumber, tickId, totalRes, false) { }
 
-            public static bool operator <(Bound _1, Bound _2)
+            public static bool operator <(Bound left, Bound right)
             {
-                return 0 > _1.CompareTo(_2);
+                return 0 > left.CompareTo(right);
             }
 
-            public static bool operator <=(Bound _1, Bound _2)
+            public static bool operator <=(Bound left, Bound right)
             {
-                return 0 >= _1.CompareTo(_2);
+                return 0 >= left.CompareTo(right);
             }
 
-            public static bool operator >=(Bound _1, Bound _2)
+            public static bool operator >=(Bound left, Bound right)
             {
-                return 0 <= _1.CompareTo(_2);
+                return 0 <= left.CompareTo(right);
             }
 
-            public static bool operator >(Bound _1, Bound _2)
+            public static bool operator >(Bound left, Bound right)
             {
-                return 0 < _1.CompareTo(_2);
+                return 0 < left.CompareTo(right);
             }
             public int CompareTo(Bound other)
             {

@@ -49,11 +49,11 @@ namespace ChartingPlugin
 		{
 			var symbols = m_symbols;
 			m_symbols = null;
-			foreach (var @kvp in symbols)
+			foreach (var kvp in symbols)
 			{
-				if (m_drawings_for_symbols.ContainsKey(@kvp.Key))
+				if (m_drawings_for_symbols.ContainsKey(kvp.Key))
 				{
-					foreach (var kvpDraw in m_drawings_for_symbols[@kvp.Key])
+					foreach (var kvpDraw in m_drawings_for_symbols[kvp.Key])
 						kvpDraw.Value.Dispose();
 				}
 				kvp.Value.Dispose();
@@ -137,7 +137,7 @@ namespace ChartingPlugin
 			// Draw VP
 			foreach (var item in m_drawings_for_symbols.Values)
 				if (item.Any())
-					srlzr.DrawingItems[item.First().Value.DataN] = item.ToDictionary(_1 => _1.Key, _1 => _1.Value.SettingsForSave);
+					srlzr.DrawingItems[item.First().Value.DataN] = item.ToDictionary(_kvp => _kvp.Key, _kvp => _kvp.Value.SettingsForSave);
 
 			return srlzr.AsString;
 		}
@@ -173,7 +173,7 @@ namespace ChartingPlugin
 				try
 				{
 					Trace.TraceInformation("Deserialize VPD Key: {0} START", kvp.Key);
-					m_loaded_draw_settings[kvp.Key] = kvp.Value.ToDictionary(_1 => _1.Key, _1 => Settings.VolumeProfileSettings.Deserialize(_1.Value));
+					m_loaded_draw_settings[kvp.Key] = kvp.Value.ToDictionary(_kvp => _kvp.Key, _kvp => Settings.VolumeProfileSettings.Deserialize(_kvp.Value));
 					Trace.TraceInformation("Deserialize VPD Key: {0} SUCCESS", kvp.Key);
 				}
 				catch (Exception _ex)

@@ -532,28 +532,28 @@ namespace ChartingPlugin.Settings
             return profile_settings;
         }
 
-        public void Assign(VolumeProfileSettings _1)
+        public void Assign(VolumeProfileSettings other)
         {
             SuspendEvents();
             try
             {
-                VisualSettings.Assign(_1.VisualSettings);
-                IntervalSettings.Assign(_1.IntervalSettings);
-                this.Transparency = _1.Transparency;
-                this.VASizePcnt = _1.VASizePcnt;
-                this.Aligment = _1.Aligment;
-                this.BreakDownV = _1.BreakDownV;
-                this.PointsPerRow = _1.PointsPerRow;
-                this.ProfType = _1.ProfType;
-                this.Width = _1.Width;
-                this.Visible = _1.Visible;
-                this.DrawAfterBars = _1.DrawAfterBars;
-                this.AlwaysShowEntireNumber = _1.AlwaysShowEntireNumber;
-                this.ProfileByBarAlignment = _1.ProfileByBarAlignment;
-                this.BuildResolution = _1.BuildResolution;
-                this.IsExpandVPStyle = _1.IsExpandVPStyle;
-                this.IsExpandVPApperance = _1.IsExpandVPApperance;
-                this.SymbolResolution = _1.SymbolResolution;
+                VisualSettings.Assign(other.VisualSettings);
+                IntervalSettings.Assign(other.IntervalSettings);
+                this.Transparency = other.Transparency;
+                this.VASizePcnt = other.VASizePcnt;
+                this.Aligment = other.Aligment;
+                this.BreakDownV = other.BreakDownV;
+                this.PointsPerRow = other.PointsPerRow;
+                this.ProfType = other.ProfType;
+                this.Width = other.Width;
+                this.Visible = other.Visible;
+                this.DrawAfterBars = other.DrawAfterBars;
+                this.AlwaysShowEntireNumber = other.AlwaysShowEntireNumber;
+                this.ProfileByBarAlignment = other.ProfileByBarAlignment;
+                this.BuildResolution = other.BuildResolution;
+                this.IsExpandVPStyle = other.IsExpandVPStyle;
+                this.IsExpandVPApperance = other.IsExpandVPApperance;
+                this.SymbolResolution = other.SymbolResolution;
             }
             finally
             {
