@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Xml.Serialization;
-using EMCColors = System.Drawing.Color;
 using System.Data;
 using System.Drawing;
 using PowerLanguage;
@@ -131,7 +130,7 @@ namespace ChartingPlugin
 
             public LineSettings() { }
 
-            public LineSettings(EMCColors color, Style style, int thickness)
+            public LineSettings(Color color, Style style, int thickness)
                 : base(color)
             {
                 this.Style = style;
@@ -163,7 +162,7 @@ namespace ChartingPlugin
                     this.Thickness = o.Thickness;
                 }
             }
-            protected override System.Drawing.Pen CreatePen(EMCColors _clr)
+            protected override System.Drawing.Pen CreatePen(Color _clr)
             {
                 return new Pen(_clr, this.Thickness);
             }
@@ -228,7 +227,7 @@ namespace ChartingPlugin
                     this.Style = (OutlineStyle)info.GetInt32("Style");
                 }
             }
-            protected override Pen CreatePen(EMCColors _clr)
+            protected override Pen CreatePen(Color _clr)
             {
                 return new Pen(_clr, this.Thickness);
             }
