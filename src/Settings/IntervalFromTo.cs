@@ -282,13 +282,13 @@ namespace ChartingPlugin.Settings
 
         public override void Assign(Interval interval)
         {
-            IntervalFromTo variant_parameter = (IntervalFromTo)interval;
-            From = variant_parameter.From;
-            To = variant_parameter.To;
-            ToIsOpened = variant_parameter.ToIsOpened;
-            TimeZoneSettings = variant_parameter.TimeZoneSettings;
-            Bars = variant_parameter.Bars;
-            IsTimedEnd = variant_parameter.IsTimedEnd;
+            IntervalFromTo other = (IntervalFromTo)interval;
+            From = other.From;
+            To = other.To;
+            ToIsOpened = other.ToIsOpened;
+            TimeZoneSettings = other.TimeZoneSettings;
+            Bars = other.Bars;
+            IsTimedEnd = other.IsTimedEnd;
         }
 
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
