@@ -174,10 +174,12 @@ namespace ChartingPlugin.Tests
 			var items = new SerializeSettingsHelperNew(saved).Items;
 			Assert.Equal(IntervalUnit.Bars, VolumeProfileSettings.Deserialize(items[1]).IntervalSettings.Interval.Units);
 
-			using (var g = Graphics.FromImage(new Bitmap(1, 1)))
+			var format = Draw.VolumeProfileDrawerBase.s_str_format;
+			using (var bmp = new Bitmap(1, 1))
+			using (var g = Graphics.FromImage(bmp))
+			using (var font = Draw.VolumeProfileDrawerBase.calc_rect_font(g, new RectangleF(0, 0, 200, 100), "Loading data", format))
 			{
-				var format = Draw.VolumeProfileDrawerBase.s_str_format;
-				var size = g.MeasureString("Loading data", Draw.VolumeProfileDrawerBase.calc_rect_font(g, new RectangleF(0, 0, 200, 100), "Loading data", format), int.MaxValue, format);
+				var size = g.MeasureString("Loading data", font, int.MaxValue, format);
 				Assert.True(size.Width <= 200 && size.Height <= 100, "the notice's font fits its rectangle");
 			}
 		}
